@@ -74,10 +74,16 @@ namespace Lantenix.Common.NewtonSoft
 
             // For simple inner types, leading StartObject and PropertyName tokens are skipped, so
             // both 5 and {"Value":5} read as the inner value 5.
+            var steppedIntoObject = isSimpleType && reader.TokenType == JsonToken.StartObject;
             while (isSimpleType && _tokensToSkip.Contains(reader.TokenType))
                 reader.Read();
 
             var value = serializer.Deserialize(reader, underlying);
+
+            // After stepping into an object, its EndObject is read, so the reader is left on the
+            // last token of the wrapper's own JSON.
+            if (steppedIntoObject)
+                reader.Read();
 
             return constructor.Invoke(new object[1] { value });
         }

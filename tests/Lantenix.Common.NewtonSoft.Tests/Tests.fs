@@ -60,7 +60,7 @@ type Tests() =
     member _.``FlattenJsonConverter writes the inner value and reads it back bare or from an object``() =
         let settings = withConverter (FlattenJsonConverter<ForceJson<obj>>(flattenValue))
         Assert.Equal("""{"A":5,"B":2}""", JsonConvert.SerializeObject({ A = ForceJson 5; B = 2 }, settings))
-        for json in [ """{"A":5,"B":2}""" ] do
+        for json in [ """{"A":5,"B":2}"""; """{"A":{"Value":5},"B":2}""" ] do
             let boxed = JsonConvert.DeserializeObject<Boxed>(json, settings)
             Assert.Equal((5, 2), (boxed.A.Value, boxed.B))
 
@@ -90,7 +90,7 @@ type Tests() =
         let resolver = FlattenJsonContractResolver<ForceJson<obj>>(CamelCasePropertyNamesContractResolver(), flattenValue)
         let settings = JsonSerializerSettings(ContractResolver = resolver)
         Assert.Equal("""{"a":5,"b":2}""", JsonConvert.SerializeObject({ A = ForceJson 5; B = 2 }, settings))
-        Assert.Equal(42, JsonConvert.DeserializeObject<ForceJson<int>>("42", settings).Value)
+        Assert.Equal(42, JsonConvert.DeserializeObject<ForceJson<int>>("""{"Value":42}""", settings).Value)
 
     [<Fact>]
     member _.``ForceJson converts back to its value and prints it, empty for null``() =
