@@ -38,6 +38,10 @@ namespace Lantenix.Common.NewtonSoft
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // A JSON null reads as null.
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
             var unionCase = reader.Value.ToString();
 
             // Returns the value of the public static property whose name equals the string read.
