@@ -21,7 +21,7 @@ namespace Lantenix.Common.NewtonSoft
         /// GetGenericTypeDefinition throws for a non-generic T, so building the converter fails at
         /// once when T is not generic.
         /// </summary>
-        private readonly Type _getGenericTypeDefinition = typeof(T).GetGenericTypeDefinition();
+        private readonly Type _genericTypeDefinition = typeof(T).GetGenericTypeDefinition();
 
         public FlattenJsonConverter(Func<object, object> flattenValue)
         {
@@ -95,7 +95,7 @@ namespace Lantenix.Common.NewtonSoft
 
         public override bool CanConvert(Type objectType)
         {
-            return objectType.IsGenericType && objectType.GetGenericTypeDefinition() == _getGenericTypeDefinition;
+            return objectType.IsGenericType && objectType.GetGenericTypeDefinition() == _genericTypeDefinition;
         }
 
     }
