@@ -69,8 +69,9 @@ namespace Lantenix.Common.NewtonSoft
 
             var underlying = objectType.GetGenericArguments().First();
 
-            // IConvertible types, Guid and types with a nested type named "Tags" count as simple.
-            var isSimpleType = typeof(IConvertible).IsAssignableFrom(underlying) || underlying == typeof(Guid) || IsFSharpRecordType(underlying);
+            // IConvertible types, Guid and F# unions of several cases (they have a nested type named
+            // "Tags") count as simple.
+            var isSimpleType = typeof(IConvertible).IsAssignableFrom(underlying) || underlying == typeof(Guid) || IsFSharpUnionType(underlying);
 
             // For simple inner types, leading StartObject and PropertyName tokens are skipped, so
             // both 5 and {"Value":5} read as the inner value 5.
@@ -88,7 +89,7 @@ namespace Lantenix.Common.NewtonSoft
             return constructor.Invoke(new object[1] { value });
         }
 
-        private bool IsFSharpRecordType(Type type)
+        private bool IsFSharpUnionType(Type type)
         {
             return type.GetNestedType("Tags") != null;
         }
