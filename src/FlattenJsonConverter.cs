@@ -86,7 +86,7 @@ namespace Lantenix.Common.NewtonSoft
             if (steppedIntoObject)
                 reader.Read();
 
-            return constructor.Invoke(new object[1] { value });
+            return constructor.Invoke(new[] { value });
         }
 
         private bool IsFSharpUnionType(Type type)

@@ -19,7 +19,7 @@ namespace Lantenix.Common.NewtonSoft
 
 		public override string ToString()
 		{
-			return (Value)?.ToString() ?? string.Empty;
+			return Value?.ToString() ?? string.Empty;
 		}
 	}
 }
